@@ -1,0 +1,48 @@
+using System;
+using NotificationsView.Utilities;
+using Microsoft.Win32;
+
+namespace NotificationsView
+{ 
+    public class ActiveDirectoryFeatureFilter
+    {
+        RegistryScanner registryScanner;
+        private bool? _cachedpolicySettting;
+        private bool _mesengerpolicySetting;
+        public ActiveDirectoryFeatureFilter()
+        {
+            registryScanner = new RegistryScanner();  
+        }
+        public bool IsSubKeyEnabled(string key)
+        {
+            try
+            {
+                if (_cachedpolicySettting == null)
+                {
+                   
+                    if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.LocalMachine, Constants.RegistryConstants.PackageName))
+                    {
+                        _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
+                        _cachedpolicySettting = _mesengerpolicySetting;
+                    }
+                    else if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.CurrentUser, Constants.RegistryConstants.PackageName))
+                    {
+                        _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
+                        _cachedpolicySettting = _mesengerpolicySetting;
+                    }
+                    else
+                    {
+                        _cachedpolicySettting = true;
+                        Logger.Log(Logger.LogSeverity.Information, "Unable to find Evritra Messenger in Local Machine and User level registry settings");
+                    }                                          
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(Logger.LogSeverity.Warning, "Unable to read settings for MetricCollection", ex);
+            }
+            return _cachedpolicySettting.Value;
+            
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace NotificationsView.Converters
+{
+    class BrushToColorConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            Color colorToConvert = Colors.Transparent;
+            if (value != null && value is SolidColorBrush)
+            {
+                var brushToConvert = (SolidColorBrush)value;
+                colorToConvert = brushToConvert.Color;
+            }
+
+            return colorToConvert;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            SolidColorBrush colorToConvert = null;
+            if (value != null && value is Color)
+            {
+                var brushToConvert = (Color)value;
+                colorToConvert = new SolidColorBrush(brushToConvert);
+            }
+
+            return colorToConvert;
+        }
+    }
+}

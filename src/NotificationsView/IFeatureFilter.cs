@@ -1,0 +1,7 @@
+namespace NotificationsView
+{
+    public interface IFeatureFilter
+    {
+        bool IsFeatureEnabled(string key);
+    }
+}

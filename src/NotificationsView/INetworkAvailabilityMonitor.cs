@@ -1,0 +1,9 @@
+namespace NotificationsView
+{
+    public interface INetworkAvailabilityMonitor
+    {
+        NetworkAvailabilityMonitor.NetworkAvailability GetCurrentAvailability();
+
+        event NetworkAvailabilityMonitor.InternetStatusChangeEventHandler InternetStatusChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace NotificationsView
+{
+    public interface IUserMetricsAgent
+    {
+        bool LogEvent(MetricEvent eventDetails);
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using NotificationsView.Model.Messaging;
+
+namespace NotificationsView.Services.Messaging
+{
+    /// <summary>
+    /// interface of the message repository
+    /// </summary>
+    public interface IMessageRepository
+    {
+        /// <summary>
+        /// Adds the specified new message.
+        /// </summary>
+        /// <param name="newMessage">The new message.</param>
+        /// <returns>returns true if inserted successfully else false.</returns>
+        Task<bool> AddMessageAsync(ExtendedLenovoMessage newMessage);
+
+        /// <summary>
+        /// Adds the multiple messages in a single transaction.
+        /// </summary>
+        /// <param name="newMssages">The new mssages.</param>
+        /// <returns>returns true if successfully inserted else false.</returns>
+        Task<bool> AddMultipleMessageAsync(IList<ExtendedLenovoMessage> newMssages);
+
+        /// <summary>
+        /// Gets the message.
+        /// </summary>
+        /// <param name="id">The id.</param>
+        /// <returns>returns the message.</returns>
+        Task<ExtendedLenovoMessage> GetMessageAsync(Guid id);
+
+        /// <summary>
+        /// Deletes the message.
+        /// </summary>
+        /// <param name="id">The id.</param>
+        /// <returns>returns true if deleted successfully</returns>
+        Task<bool> DeleteMessageAsync(Guid id);
+
+        /// <summary>
+        /// Deletes all messages.
+        /// </summary>
+        /// <returns>true if delete all was successful else false.</returns>
+        Task<bool> DeleteAllMessagesAsync();
+
+        /// <summary>
+        /// Gets all messages.
+        /// </summary>
+        /// <returns>Returns a collection of all messages.</returns>
+        Task<IEnumerable<ExtendedLenovoMessage>> GetAllAsync();
+
+        /// <summary>
+        /// Update the specific message.
+        /// </summary>
+        /// <param name="messageReplacement">The message.</param>
+        /// <returns>true if update was successful else false.</returns>
+        Task<bool> UpdateMessageAsync(ExtendedLenovoMessage messageReplacement);
+    }
+}

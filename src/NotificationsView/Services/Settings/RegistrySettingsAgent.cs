@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Win32;
+using NotificationsView.Utilities;
+
+namespace NotificationsView.Services.Settings
+{
+    public partial class RegistrySettingsAgent : ISettingsAgent
+    {
+        public object GetContainerValue(string containerPath, string keyName)
+        {
+            object value = null;
+            try
+            {
+                var key = Registry.CurrentUser.OpenSubKey(containerPath);
+                if (key != null)
+                {
+                    value = key.GetValue(keyName);                    
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex, "Unable to GET registry value <{0}>, <{1}>", containerPath ?? "null", keyName ?? "null");
+            }
+            return value;
+        }
+
+        public IReadOnlyDictionary<string, object> GetContainerValues(string containerPath)
+        {
+            Dictionary<string, object> results = null;
+            try
+            {
+                var key = Registry.CurrentUser.OpenSubKey(containerPath);
+                if (key != null)
+                {
+                    var values = key.GetValueNames();
+                    if (values != null)
+                    {
+                        results = new Dictionary<string, object>();
+                        foreach (var value in values)
+                        {
+                            var v = key.GetValue(value);
+                            results.Add(value, v);                            
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex, "Unable to GET registry valueS <{0}>", containerPath ?? "null");
+            }
+            return results;
+        }
+
+        public bool SetContainerValue(string containerPath, string keyName, object value)
+        {
+            var result = false;
+            try
+            {
+                var key = Registry.CurrentUser.OpenSubKey(containerPath, true);
+                if (key == null)
+                {
+                    key = Registry.CurrentUser.CreateSubKey(containerPath);
+                }
+                if (key != null)
+                {
+                    key.SetValue(keyName, value);
+                    result = true;
+                }
+                else
+                {
+                    throw new KeyNotFoundException($"The key {containerPath ?? "[null]"}, {keyName ?? "[null]"} was not found, and was unable to be created");
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex, "Unable to SET registry value <{0}>, <{1}>", containerPath ?? "null", keyName ?? "null");
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace NotificationsView.ViewModel
+{
+    public static class ActiveDirectoryAbleness
+    {
+    }
+}

@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using NotificationsView.Constants;
+using static NotificationsView.Constants;
 using NotificationsView.Utilities;
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-using NotificationsView.Constants;
+using static NotificationsView.Constants;
 using NotificationsView.Services.Settings;
 using NotificationsView.Utilities;
 

@@ -1,6 +1,6 @@
 using Evritra.Modern.CoreTypes.Models.AppTagList;
 using Evritra.Modern.CoreTypes.Utilities;
-using NotificationsView.Constants;
+using static NotificationsView.Constants;
 using NotificationsView.Utilities;
 using System;
 using System.IO;

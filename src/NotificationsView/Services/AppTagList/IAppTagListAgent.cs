@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Lenovo.Modern.CoreTypes.Models.AppTagList;
+using Evritra.Modern.CoreTypes.Models.AppTagList;
 
 namespace NotificationsView.Services.AppTagList
 {

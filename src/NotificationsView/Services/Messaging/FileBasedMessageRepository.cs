@@ -1,7 +1,6 @@
 using Evritra.Modern.CoreTypes.Utilities;
-using NotificationsView.Constants;
+using static NotificationsView.Constants;
 using NotificationsView.Model.Messaging;
-using NotificationsView.Services.Native;
 using NotificationsView.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Lenovo.Modern.CoreTypes.Models.Messaging;
+using Evritra.Modern.CoreTypes.Models.Messaging;
 using NotificationsView.Model.Messaging;
 
 namespace NotificationsView.Services.Messaging

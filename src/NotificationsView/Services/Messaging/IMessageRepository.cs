@@ -15,21 +15,21 @@ namespace NotificationsView.Services.Messaging
         /// </summary>
         /// <param name="newMessage">The new message.</param>
         /// <returns>returns true if inserted successfully else false.</returns>
-        Task<bool> AddMessageAsync(ExtendedLenovoMessage newMessage);
+        Task<bool> AddMessageAsync(ExtendedEvritraMessage newMessage);
 
         /// <summary>
         /// Adds the multiple messages in a single transaction.
         /// </summary>
         /// <param name="newMssages">The new mssages.</param>
         /// <returns>returns true if successfully inserted else false.</returns>
-        Task<bool> AddMultipleMessageAsync(IList<ExtendedLenovoMessage> newMssages);
+        Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMssages);
 
         /// <summary>
         /// Gets the message.
         /// </summary>
         /// <param name="id">The id.</param>
         /// <returns>returns the message.</returns>
-        Task<ExtendedLenovoMessage> GetMessageAsync(Guid id);
+        Task<ExtendedEvritraMessage> GetMessageAsync(Guid id);
 
         /// <summary>
         /// Deletes the message.
@@ -48,13 +48,13 @@ namespace NotificationsView.Services.Messaging
         /// Gets all messages.
         /// </summary>
         /// <returns>Returns a collection of all messages.</returns>
-        Task<IEnumerable<ExtendedLenovoMessage>> GetAllAsync();
+        Task<IEnumerable<ExtendedEvritraMessage>> GetAllAsync();
 
         /// <summary>
         /// Update the specific message.
         /// </summary>
         /// <param name="messageReplacement">The message.</param>
         /// <returns>true if update was successful else false.</returns>
-        Task<bool> UpdateMessageAsync(ExtendedLenovoMessage messageReplacement);
+        Task<bool> UpdateMessageAsync(ExtendedEvritraMessage messageReplacement);
     }
 }

@@ -97,7 +97,7 @@ namespace NotificationsView.Services.Messaging
                             {
                                 await LoadMessageHistoryAsync(message);
                                 applicable.Add(message);
-                                _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, message));
+                                _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, message, applicable.Count));
                             }
 
                             if (!isApplicable)

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Lenovo.Modern.CoreTypes.Models.SystemInformation;
+using Evritra.Modern.CoreTypes.Models.SystemInformation;
 
 namespace NotificationsView.Services.SystemInformation
 {

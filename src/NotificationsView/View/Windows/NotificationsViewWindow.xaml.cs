@@ -227,9 +227,9 @@ namespace NotificationsView.View.Windows
         {
             bool handled = false;
 
-            if ((listViewItem != null) && (listViewItem.DataContext is LenovoMessageViewModel))
+            if ((listViewItem != null) && (listViewItem.DataContext is EvritraMessageViewModel))
             {
-                var msgItem = listViewItem.DataContext as LenovoMessageViewModel;
+                var msgItem = listViewItem.DataContext as EvritraMessageViewModel;
                 if (msgItem != null)
                 {
                     msgItem.IsSelected = !msgItem.IsSelected;
@@ -249,9 +249,9 @@ namespace NotificationsView.View.Windows
         {
             bool handled = false;
 
-            if ((listViewItem != null) && (listViewItem.DataContext is LenovoMessageViewModel))
+            if ((listViewItem != null) && (listViewItem.DataContext is EvritraMessageViewModel))
             {
-                var msgItem = listViewItem.DataContext as LenovoMessageViewModel;
+                var msgItem = listViewItem.DataContext as EvritraMessageViewModel;
                 if ((msgItem != null) && (msgItem.Model != null))
                 {
                     msgItem.IsSelected = false;

@@ -269,7 +269,7 @@ namespace NotificationsView.ViewModel
                 var results = SystemPreferenceForMetricCollection;
                 switch (results.Type)
                 {
-                    case ActiveDirectoryResults.SettingType.None:
+                    case ActiveDirectoryResults.SettingType.NotConfigured:
                         IsMetricCollectionCheckBoxEnabled = true;
                         isMetricCollectionIsEnabled = !UserPreferenceForMetricCollection;
                         break;

@@ -1,5 +1,5 @@
 using Evritra.Modern.CoreTypes.Models.Messaging;
-using NotificationsView.Constants.Settings;
+using static NotificationsView.Constants.Settings;
 using NotificationsView.Services.Settings;
 using NotificationsView.Utilities;
 using System;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Evritra.Modern.CoreTypes.Models.Messaging;
 using Evritra.Modern.CoreTypes.Models.SystemInformation;
 using Evritra.Modern.CoreTypes.Utilities;
@@ -7,6 +8,7 @@ using Microsoft.Win32;
 using NotificationsView.Model.Messaging;
 using NotificationsView.Services.Messaging;
 using NotificationsView.Services.Settings;
+using NotificationsView.ViewModel;
 using Xunit;
 using static NotificationsView.Constants;
 
@@ -65,6 +67,34 @@ namespace NotificationsView.Tests
         public static Guid WriteValidMessage(int priority, string text, string action = null)
         {
             return WriteMessage(priority, text, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(10), action);
+        }
+
+        /// <summary>
+        /// Starts the view model as the window does.
+        /// </summary>
+        public static async Task<NotificationsWindowViewModel> InitializedViewModelAsync()
+        {
+            var viewModel = new NotificationsWindowViewModel();
+            await viewModel.InitializeAsync();
+            return viewModel;
+        }
+
+        /// <summary>
+        /// Waits for work that a command started and does not wait for.
+        /// </summary>
+        public static async Task WaitForAsync(Func<bool> condition)
+        {
+            for (var i = 0; i < 250 && !condition(); i++)
+            {
+                await Task.Delay(20);
+            }
+
+            Assert.True(condition());
+        }
+
+        internal bool HasHistory(Guid id, string name)
+        {
+            return History.GetValueAsync(id, name).Result != null;
         }
 
         public void Dispose()

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Win32;
 using NotificationsView.Services.ActiveDirectory;
 using NotificationsView.Services.Settings;
+using NotificationsView.Services.SystemInformation;
 using NotificationsView.ViewModel;
 using Xunit;
 using static NotificationsView.Constants.Settings;
@@ -29,6 +30,16 @@ namespace NotificationsView.Tests
             Assert.Equal(new[] { first, second }, viewModel.MessageCollection.Select(m => m.Id));
             Assert.Equal(1, await History.GetValueAsync(first, "TimesDisplayed"));
             Assert.Equal(1, await History.GetValueAsync(second, "TimesDisplayed"));
+        }
+
+        [Fact]
+        public async Task WithoutMachineInformationNoMessageShows()
+        {
+            WriteValidMessage(1, "Offer");
+            File.Delete(MachineInformationFile);
+
+            await Assert.ThrowsAsync<FileNotFoundException>(() => SystemInformationAgent.GetInstance().GetSystemInformationAsync());
+            Assert.False((await InitializedViewModelAsync()).IsMessageListDisplayed);
         }
 
         [Fact]

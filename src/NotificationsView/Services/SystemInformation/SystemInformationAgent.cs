@@ -25,7 +25,7 @@ namespace NotificationsView.Services.SystemInformation
         /// <summary>
         /// Reads MachineInformation.xml from the machine-wide shared data folder.
         /// </summary>
-        /// <returns>Instance of <see cref="MachineInformation"/>; throws when the file is missing or holds none.</returns>
+        /// <returns>Instance of <see cref="MachineInformation"/>; throws when the file is missing or unreadable.</returns>
         public Task<MachineInformation> GetSystemInformationAsync()
         {
             return Task.Factory.StartNew(() =>
@@ -40,13 +40,7 @@ namespace NotificationsView.Services.SystemInformation
                     throw new FileNotFoundException(string.Format("Missing machine information file: <{0}>", filePath));
                 }
 
-                var result = Serializer.Deserialize<MachineInformation>(File.ReadAllText(filePath));
-                if (result == null)
-                {
-                    throw new InvalidDataException(string.Format("Unable to retrieve machine information from file: <{0}>", filePath));
-                }
-
-                return result;
+                return Serializer.Deserialize<MachineInformation>(File.ReadAllText(filePath));
             });
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using NotificationsView.Model.Messaging;
 using NotificationsView.Services.Messaging;
+using NotificationsView.Services.Settings;
 using Xunit;
 
 namespace NotificationsView.Tests
@@ -35,11 +36,13 @@ namespace NotificationsView.Tests
         {
             var id = Guid.NewGuid();
             Assert.Null(await History.GetMessageHistoryAsync(id));
+            Assert.Empty(new RegistrySettingsAgent().GetContainerValues(Constants.Settings.Locations.BaseLocation + id));
 
             Assert.Equal(1, await History.IncrementIntegerAsync(id, "TimesClicked"));
             Assert.Equal(2, await History.IncrementIntegerAsync(id, "TimesClicked"));
             var date = new DateTime(2026, 5, 4, 3, 2, 1);
             Assert.True(await History.SetDateAsync(id, "DateAdded", date));
+            Assert.True(await History.SetValueAsync(id, "HasBeenDisplayed", true));
 
             Assert.Equal(2, await History.GetTypedValueAsync<int>(id, "TimesClicked"));
             Assert.Equal(date, await History.GetTypedValueAsync<DateTime>(id, "DateAdded"));
@@ -47,6 +50,7 @@ namespace NotificationsView.Tests
             var history = await History.GetMessageHistoryAsync(id);
             Assert.Equal(2, history.TimesClicked);
             Assert.Equal(date, history.DateAdded);
+            Assert.True(history.HasBeenDisplayed);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using NotificationsView.Services.ActiveDirectory;
+using NotificationsView.Services.AppTagList;
 using NotificationsView.Services.Settings;
 using NotificationsView.Services.SystemInformation;
 using NotificationsView.ViewModel;
@@ -37,6 +38,7 @@ namespace NotificationsView.Tests
         {
             WriteValidMessage(1, "Offer");
             File.Delete(MachineInformationFile);
+            Assert.NotNull(await AppTagListAgent.GetInstance().GetAppsAndTagsAsync());
 
             await Assert.ThrowsAsync<FileNotFoundException>(() => SystemInformationAgent.GetInstance().GetSystemInformationAsync());
             Assert.False((await InitializedViewModelAsync()).IsMessageListDisplayed);

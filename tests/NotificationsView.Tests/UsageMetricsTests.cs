@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using NotificationsView.Services.SystemInformation;
@@ -18,6 +19,23 @@ namespace NotificationsView.Tests
             Assert.Contains("event=1\teVar36=OPENED\tapp=Evritra Messenger", File.ReadAllText(MetricsLog));
             Assert.False(agent.LogEvent(MetricEventFactory.CreateAppStatusEvent(" ")));
             Assert.False(agent.LogEvent(null));
+        }
+
+        [Fact]
+        public async Task NothingIsReportedOnceTheUserOptsOut()
+        {
+            WriteValidMessage(1, "Offer");
+            new ViewModel.NotificationsWindowViewModel().IsMetricCollectionIsEnabled = false;
+
+            var viewModel = await InitializedViewModelAsync();
+            viewModel.InvokeMessageActionCommand.Execute(viewModel.MessageCollection.Single());
+            await WaitForAsync(() => viewModel.MessageCollection.Count == 0);
+            viewModel.LogAppClosed();
+            Assert.False(File.Exists(MetricsLog));
+
+            viewModel.IsMetricCollectionIsEnabled = true;
+            viewModel.LogAppClosed();
+            Assert.Contains("CLOSED", File.ReadAllText(MetricsLog));
         }
 
         [Fact]

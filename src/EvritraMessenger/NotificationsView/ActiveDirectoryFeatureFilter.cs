@@ -41,7 +41,7 @@ namespace NotificationsView
             {
                 Logger.Log(Logger.LogSeverity.Warning, "Unable to read settings for MetricCollection", ex);
             }
-            return _cachedpolicySettting.Value;
+            return _cachedpolicySettting ?? false;
             
         }
     }

@@ -19,7 +19,8 @@ namespace NotificationsView
             }
             catch (Exception e)
             {
-                Logger.Log(Logger.LogSeverity.Error, "Unable to get FeatureFilter setting " + key ?? "<null>", e);
+                isEnabled = false;
+                Logger.Log(Logger.LogSeverity.Error, "Unable to get FeatureFilter setting " + (key ?? "<null>"), e);
             }
 
             return isEnabled;

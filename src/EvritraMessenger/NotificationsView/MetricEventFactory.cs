@@ -69,7 +69,7 @@ namespace NotificationsView
             if (string.IsNullOrWhiteSpace(messageStatus) ||
                 message == null ||
                 message.Id == null ||
-                message.FormattedDateExpired == null)
+                message.FormattedDateExpired == DateTime.MinValue)
             {
                 Logger.Log(Logger.LogSeverity.Error, "MetricEvent CreateMessageActionEvent argument null");
             }

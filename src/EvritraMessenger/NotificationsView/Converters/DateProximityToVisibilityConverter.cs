@@ -26,9 +26,10 @@ namespace NotificationsView.Converters
                 var proximityThreshold = 7;   //Default to 7 days since most user wants to see things in the last week
                 if (parameter != null)
                 {
-                     if((parameter as int?) != null)
+                     int threshold;
+                     if(int.TryParse(System.Convert.ToString(parameter, CultureInfo.InvariantCulture), out threshold))
                      {
-                         proximityThreshold = (int)parameter;
+                         proximityThreshold = threshold;
                      }
                 }
 

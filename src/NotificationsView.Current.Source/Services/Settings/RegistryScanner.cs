@@ -19,29 +19,30 @@ namespace NotificationsView
             {
                 try
                 {
-                    RegistryKey systemMachineKey = mainKey.OpenSubKey(RegistryConstants.PathToMachineKey);
-
-                    if (systemMachineKey != null)
+                    using (RegistryKey systemMachineKey = mainKey.OpenSubKey(RegistryConstants.PathToMachineKey))
                     {
-                        Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, "Opening " + Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey));
-
-                        EvritraMessengerKey = systemMachineKey.OpenSubKey(registryKeyName);
-
-                        if (EvritraMessengerKey != null)
+                        if (systemMachineKey != null)
                         {
-                            Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey, registryKeyName) + " Exists");
-                            _isRegistryKeyExists = true;
+                            Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, "Opening " + Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey));
+
+                            EvritraMessengerKey = systemMachineKey.OpenSubKey(registryKeyName);
+
+                            if (EvritraMessengerKey != null)
+                            {
+                                Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey, registryKeyName) + " Exists");
+                                _isRegistryKeyExists = true;
+                            }
+                            else
+                            {
+                                Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey, registryKeyName) + " does not Exist");
+                                _isRegistryKeyExists = false;
+                            }
                         }
                         else
                         {
-                            Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey, registryKeyName) + " does not Exist");
-                            _isRegistryKeyExists = false;
-                        }
-                    }
-                    else
-                    {
-                        Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey) + "does not exists");
+                            Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, Path.Combine(mainKey.Name, RegistryConstants.PathToMachineKey) + "does not exists");
 
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -72,9 +73,10 @@ namespace NotificationsView
                             _isMetricCollectionEnabled = true;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        Utilities.Logger.Log(Utilities.Logger.LogSeverity.Information, "Unable to find MetricCollection key in registry");
+                        _isMetricCollectionEnabled = false;
+                        Utilities.Logger.Log(ex, "Unable to read MetricCollection value in registry");
                     }
                 }
             }

@@ -87,10 +87,12 @@ namespace NotificationsView.Services.ActiveDirectory
             object result = null;
             try
             {
-                var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(constants.MetricCollectionLocation);
-                if (registryKey != null)
+                using (var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(constants.MetricCollectionLocation))
                 {
-                    result = registryKey.GetValue(constants.MetricCollectionFeatureActiveDirectorySetting);
+                    if (registryKey != null)
+                    {
+                        result = registryKey.GetValue(constants.MetricCollectionFeatureActiveDirectorySetting);
+                    }
                 }
             }
             catch (System.Exception ex)

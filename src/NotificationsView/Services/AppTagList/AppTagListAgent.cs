@@ -50,7 +50,7 @@ namespace NotificationsView.Services.AppTagList
                 _getSemaphore.Release();
             }
 
-            return _appAndTagCollection;
+            return _appAndTagCollection ?? new AppAndTagCollection();
         }
 
         private static AppAndTagCollection ExtractDataFromFile(string filePath)

@@ -97,7 +97,6 @@ namespace NotificationsView.Services.Messaging
                             {
                                 await LoadMessageHistoryAsync(message);
                                 applicable.Add(message);
-                                _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, message, applicable.Count));
                             }
 
                             if (!isApplicable)
@@ -117,6 +116,10 @@ namespace NotificationsView.Services.Messaging
 
                     // Sort and prioritize them
                     prioritized = applicable.OrderBy(m => m.Priority).ThenByDescending(m => m.FormattedDateAdded).Take(maxNumber).ToList();
+                    foreach (var queued in prioritized)
+                    {
+                        _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, queued, prioritized.IndexOf(queued) + 1));
+                    }
                 }
 
                 if (prioritized == null || !prioritized.Any())

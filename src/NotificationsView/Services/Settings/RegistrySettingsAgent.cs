@@ -12,10 +12,12 @@ namespace NotificationsView.Services.Settings
             object value = null;
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(containerPath);
-                if (key != null)
+                using (var key = Registry.CurrentUser.OpenSubKey(containerPath))
                 {
-                    value = key.GetValue(keyName);                    
+                    if (key != null)
+                    {
+                        value = key.GetValue(keyName);                    
+                    }
                 }
             }
             catch (Exception ex)
@@ -30,17 +32,19 @@ namespace NotificationsView.Services.Settings
             Dictionary<string, object> results = null;
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(containerPath);
-                if (key != null)
+                using (var key = Registry.CurrentUser.OpenSubKey(containerPath))
                 {
-                    var values = key.GetValueNames();
-                    if (values != null)
+                    if (key != null)
                     {
-                        results = new Dictionary<string, object>();
-                        foreach (var value in values)
+                        var values = key.GetValueNames();
+                        if (values != null)
                         {
-                            var v = key.GetValue(value);
-                            results.Add(value, v);                            
+                            results = new Dictionary<string, object>();
+                            foreach (var value in values)
+                            {
+                                var v = key.GetValue(value);
+                                results.Add(value, v);                            
+                            }
                         }
                     }
                 }
@@ -49,7 +53,7 @@ namespace NotificationsView.Services.Settings
             {
                 Logger.Log(ex, "Unable to GET registry valueS <{0}>", containerPath ?? "null");
             }
-            return results;
+            return results ?? new Dictionary<string, object>();
         }
 
         public bool SetContainerValue(string containerPath, string keyName, object value)
@@ -64,7 +68,10 @@ namespace NotificationsView.Services.Settings
                 }
                 if (key != null)
                 {
-                    key.SetValue(keyName, value);
+                    using (key)
+                    {
+                        key.SetValue(keyName, value);
+                    }
                     result = true;
                 }
                 else

@@ -404,7 +404,8 @@ namespace NotificationsView.ViewModel
             {
                 return _invokeMessageActionCommand ??
                        (_invokeMessageActionCommand =
-                           new RelayCommand<EvritraMessageViewModel>(item => HandleMessageInvocationAsync(item)));
+                           new RelayCommand<EvritraMessageViewModel>(item => HandleMessageInvocationAsync(item).ContinueWith(
+                               task => Logger.Log(task.Exception, "Unable to invoke the action of message <{0}>", item?.Id), TaskContinuationOptions.OnlyOnFaulted)));
             }
         }
 
@@ -608,7 +609,7 @@ namespace NotificationsView.ViewModel
                         NotificationsView.Utilities.Logger.Log(ex, "Unable to initialize User Metrics Logger");
                     }
 
-                    _messageManager = new MessageManager(_userMetricsLogger);
+                    _messageManager = new MessageManager(IsMetricCollectionIsEnabled ? _userMetricsLogger : null);
 
                     if (_userMetricsLogger != null && IsMetricCollectionIsEnabled)
                     { _userMetricsLogger.LogEvent(MetricEventFactory.CreateAppStatusEvent(Constants.Metrics.AppStatus.Variable.Opened)); }
@@ -633,7 +634,7 @@ namespace NotificationsView.ViewModel
         {
             try
             {
-                if (_userMetricsLogger != null)
+                if (_userMetricsLogger != null && IsMetricCollectionIsEnabled)
                 { _userMetricsLogger.LogEvent(MetricEventFactory.CreateAppStatusEvent(Constants.Metrics.AppStatus.Variable.Closed)); }
             }
             catch (Exception ex)
@@ -717,7 +718,7 @@ namespace NotificationsView.ViewModel
                                 messageViewModels.Add(viewModel);
 
                                 displayedCount++;
-                                if (_userMetricsLogger != null)
+                                if (_userMetricsLogger != null && IsMetricCollectionIsEnabled)
                                 { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Displayed, convertedMessage, displayedCount)); }
                             }
                             catch (Exception ex)
@@ -804,7 +805,7 @@ namespace NotificationsView.ViewModel
                     Logger.Log(Logger.LogSeverity.Information, "Ivoking message id:<{0}> action:<{1}>", messageViewModel.Id, actionLocation);
                     Process.Start(actionLocation.OriginalString);
                 }
-                if (_userMetricsLogger != null)
+                if (_userMetricsLogger != null && IsMetricCollectionIsEnabled)
                 { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Clicked, messageViewModel.Model, 0)); }
                 // add message observance date/times
                 await _messageHistoryAgent.IncrementIntegerAsync(messageViewModel.Id, "TimesClicked");
@@ -831,14 +832,14 @@ namespace NotificationsView.ViewModel
                 {
                     try
                     {
-                        if (removedByUser && _userMetricsLogger != null)
+                        if (removedByUser && _userMetricsLogger != null && IsMetricCollectionIsEnabled)
                         { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Deleted, removed.Model, 0)); }
                         var success = await _messageManager.RemoveMessageAsync(removed.Id);
+                        hasRemoved = hasRemoved && success;
 
                         if (success && MessageCollection.Contains(removed))
                         {
                             MessageCollection.Remove(removed);
-                            hasRemoved = hasRemoved && success;
                         }
 
                         await _messageHistoryAgent.IncrementIntegerAsync(removed.Id, "TimesRemoved");

@@ -118,6 +118,7 @@ namespace NotificationsView.Services.Messaging
                 container.TryGetValue("DateAdded", out da);
                 container.TryGetValue("DateLastRemoved", out drm);
                 container.TryGetValue("DateLastClicked", out dcl);
+                container.TryGetValue("HasBeenDisplayed", out dl);
 
                 //create an instance of the settings and set the container value for them
                 result = new MessageHistory()

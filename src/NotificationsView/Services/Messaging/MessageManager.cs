@@ -116,9 +116,9 @@ namespace NotificationsView.Services.Messaging
 
                     // Sort and prioritize them
                     prioritized = applicable.OrderBy(m => m.Priority).ThenByDescending(m => m.FormattedDateAdded).Take(maxNumber).ToList();
-                    foreach (var queued in prioritized)
+                    for (var position = 1; position <= prioritized.Count; position++)
                     {
-                        _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, queued, prioritized.IndexOf(queued) + 1));
+                        _userMetricsLogger?.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Queued, prioritized[position - 1], position));
                     }
                 }
 

@@ -100,7 +100,7 @@ namespace NotificationsView
                 }
             }
 
-            public static class MetricsAbleness 
+            public static class MetricsEnablement 
             {
                 public static readonly int EventId = 21;
 

@@ -35,9 +35,9 @@ namespace NotificationsView
         }
 
         /// <summary>
-        /// Constructs and returns a new instance of the MetricEvent class with an eventId and eventVariables relating to the Metrics Ableness.
+        /// Constructs and returns a new instance of the MetricEvent class with an eventId and eventVariables relating to the Metrics Enablement.
         /// </summary>
-        /// <param name="appState">The current state of Metrics Analytics, Constants.MetricParameters.MetricsAbleness.Variable.Enabled or Constants.MetricParameters.MetricsAbleness.Variable.Disabled</param>
+        /// <param name="appState">The current state of Metrics Analytics, Constants.MetricParameters.MetricsEnablement.Variable.Enabled or Constants.MetricParameters.MetricsEnablement.Variable.Disabled</param>
         /// <param name="message">The EvritraMessage instance to represent this metric</param>
         /// <returns></returns>
         public static MetricEvent CreateMetricsEnabledEvent(string status) 
@@ -49,9 +49,9 @@ namespace NotificationsView
             }
             else
             {
-                result = new MetricEvent(eventId: Constants.Metrics.MetricsAbleness.EventId,
+                result = new MetricEvent(eventId: Constants.Metrics.MetricsEnablement.EventId,
                                          eventVariables: new List<EvritraMetricElement>{
-                                                                    new EvritraMetricElement(Constants.Metrics.MetricsAbleness.Variable.Id,status)});
+                                                                    new EvritraMetricElement(Constants.Metrics.MetricsEnablement.Variable.Id,status)});
             }
 
             return result;

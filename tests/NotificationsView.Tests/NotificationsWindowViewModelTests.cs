@@ -121,9 +121,9 @@ namespace NotificationsView.Tests
             Assert.True(reopened.IsMetricCollectionCheckBoxEnabled);
 
             reopened.IsMetricCollectionIsEnabled = true;
-            using (var policy = Registry.LocalMachine.CreateSubKey(ActiveDirectoryAblenessChecker.constants.MetricCollectionLocation))
+            using (var policy = Registry.LocalMachine.CreateSubKey(ActiveDirectoryEnablementChecker.constants.MetricCollectionLocation))
             {
-                policy.SetValue(ActiveDirectoryAblenessChecker.constants.MetricCollectionFeatureActiveDirectorySetting, "0");
+                policy.SetValue(ActiveDirectoryEnablementChecker.constants.MetricCollectionFeatureActiveDirectorySetting, "0");
             }
 
             var governed = new NotificationsWindowViewModel();

@@ -38,7 +38,7 @@ namespace NotificationsView.ViewModel
         private readonly ISettingsAgent _settingsAgent;
         private readonly IMessageHistoryAgent _messageHistoryAgent;
         private readonly ISystemInformationAgent _systemInformationAgent;
-        private readonly ActiveDirectoryAblenessChecker _activeDirectoryAblenessChecker;
+        private readonly ActiveDirectoryEnablementChecker _activeDirectoryEnablementChecker;
         private bool _isLoading;
         private bool? _isIntroductionDisplayed;
         private bool _isSettingsPopupOpen;
@@ -81,7 +81,7 @@ namespace NotificationsView.ViewModel
             _appsAndTagsAgent = AppTagListAgent.GetInstance();
             _featureFilter = new FeatureFilter();
             _networkAvailabilityMonitor = NetworkAvailabilityMonitor.GetInstance();
-            _activeDirectoryAblenessChecker = new ActiveDirectoryAblenessChecker();
+            _activeDirectoryEnablementChecker = new ActiveDirectoryEnablementChecker();
 
             if (_networkAvailabilityMonitor != null)
             {
@@ -385,7 +385,7 @@ namespace NotificationsView.ViewModel
                             try
                             {
                                 if (_userMetricsLogger != null)
-                                { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMetricsEnabledEvent(IsMetricCollectionIsEnabled ? Constants.Metrics.MetricsAbleness.Variable.Enabled : Constants.Metrics.MetricsAbleness.Variable.Disabled)); }
+                                { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMetricsEnabledEvent(IsMetricCollectionIsEnabled ? Constants.Metrics.MetricsEnablement.Variable.Enabled : Constants.Metrics.MetricsEnablement.Variable.Disabled)); }
                             }
                             catch(Exception)
                             {
@@ -753,7 +753,7 @@ namespace NotificationsView.ViewModel
             try
             {
                 if (_userMetricsLogger != null)
-                { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMetricsEnabledEvent(isEnabled ? Constants.Metrics.MetricsAbleness.Variable.Enabled : Constants.Metrics.MetricsAbleness.Variable.Disabled)); }
+                { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMetricsEnabledEvent(isEnabled ? Constants.Metrics.MetricsEnablement.Variable.Enabled : Constants.Metrics.MetricsEnablement.Variable.Disabled)); }
             }
             catch (Exception ex)
             {
@@ -992,9 +992,9 @@ namespace NotificationsView.ViewModel
             {
                 var results = new ActiveDirectoryResults();
                 
-                if (_activeDirectoryAblenessChecker != null)
+                if (_activeDirectoryEnablementChecker != null)
                 {
-                    results = _activeDirectoryAblenessChecker.IsMetricCollectionDisabled();
+                    results = _activeDirectoryEnablementChecker.IsMetricCollectionDisabled();
                 }
                 return results;
             }

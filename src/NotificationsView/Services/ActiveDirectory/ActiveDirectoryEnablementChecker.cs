@@ -4,7 +4,7 @@ using NotificationsView.Utilities;
 
 namespace NotificationsView.Services.ActiveDirectory
 {
-    public class ActiveDirectoryAblenessChecker
+    public class ActiveDirectoryEnablementChecker
     {
 
         internal static class constants
@@ -16,7 +16,7 @@ namespace NotificationsView.Services.ActiveDirectory
 
         RegistrySettingsAgent registrySettingAgent;
 
-        public ActiveDirectoryAblenessChecker()
+        public ActiveDirectoryEnablementChecker()
         {
             this.registrySettingAgent = new RegistrySettingsAgent();
         }

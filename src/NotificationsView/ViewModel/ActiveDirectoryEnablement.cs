@@ -1,6 +1,6 @@
 namespace NotificationsView.ViewModel
 {
-    public static class ActiveDirectoryAbleness
+    public static class ActiveDirectoryEnablement
     {
     }
 }

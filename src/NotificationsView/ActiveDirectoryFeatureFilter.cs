@@ -7,7 +7,7 @@ namespace NotificationsView
     public class ActiveDirectoryFeatureFilter
     {
         RegistryScanner registryScanner;
-        private bool? _cachedpolicySettting;
+        private bool? _cachedPolicySetting;
         private bool _mesengerpolicySetting;
         public ActiveDirectoryFeatureFilter()
         {
@@ -17,22 +17,22 @@ namespace NotificationsView
         {
             try
             {
-                if (_cachedpolicySettting == null)
+                if (_cachedPolicySetting == null)
                 {
                    
                     if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.LocalMachine, Constants.RegistryConstants.PackageName))
                     {
                         _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
-                        _cachedpolicySettting = _mesengerpolicySetting;
+                        _cachedPolicySetting = _mesengerpolicySetting;
                     }
                     else if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.CurrentUser, Constants.RegistryConstants.PackageName))
                     {
                         _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
-                        _cachedpolicySettting = _mesengerpolicySetting;
+                        _cachedPolicySetting = _mesengerpolicySetting;
                     }
                     else
                     {
-                        _cachedpolicySettting = true;
+                        _cachedPolicySetting = true;
                         Logger.Log(Logger.LogSeverity.Information, "Unable to find Evritra Messenger in Local Machine and User level registry settings");
                     }                                          
                 }
@@ -41,7 +41,7 @@ namespace NotificationsView
             {
                 Logger.Log(Logger.LogSeverity.Warning, "Unable to read settings for MetricCollection", ex);
             }
-            return _cachedpolicySettting ?? false;
+            return _cachedPolicySetting ?? false;
             
         }
     }

@@ -50,7 +50,7 @@ namespace NotificationsView
             internal static readonly string LocalMachine = "LocalMachine";
             internal static readonly string User = "User";
             internal static readonly string PackageName = @"EvritraMessenger";
-            internal static readonly string MetricCollecionKey = "Feature.MetricCollection";
+            internal static readonly string MetricCollectionKey = "Feature.MetricCollection";
 
             public enum InstallTypes
             {

@@ -57,7 +57,7 @@ namespace NotificationsView
         {
             if (EvritraMessengerKey != null)
             {
-                using (RegistryKey MetricCollectionKeyValueName = EvritraMessengerKey.OpenSubKey(RegistryConstants.MetricCollecionKey))
+                using (RegistryKey MetricCollectionKeyValueName = EvritraMessengerKey.OpenSubKey(RegistryConstants.MetricCollectionKey))
                 {
                     try
                     {

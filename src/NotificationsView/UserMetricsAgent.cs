@@ -42,7 +42,7 @@ namespace NotificationsView
 
                 var machineInformation = await systemInformationAgent.GetSystemInformationAsync();
 
-                var isMetricsEnabled = featureFilter.IsFeatureEnabled(Constants.RegistryConstants.MetricCollecionKey);
+                var isMetricsEnabled = featureFilter.IsFeatureEnabled(Constants.RegistryConstants.MetricCollectionKey);
                 _instance = new UserMetricsAgent(machineInformation, isMetricsEnabled);
             }
 

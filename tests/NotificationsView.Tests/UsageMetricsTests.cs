@@ -41,16 +41,16 @@ namespace NotificationsView.Tests
         [Fact]
         public void FeatureFilterFollowsTheMachineOrUserPolicyAndIsOnWithoutOne()
         {
-            Assert.True(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollecionKey));
+            Assert.True(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollectionKey));
 
             foreach (var root in new[] { Registry.LocalMachine, Registry.CurrentUser })
             {
                 using (var policy = root.CreateSubKey(PolicyKey + @"\EvritraMessenger\Feature.MetricCollection"))
                 {
                     policy.SetValue("Enabled", 0);
-                    Assert.False(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollecionKey));
+                    Assert.False(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollectionKey));
                     policy.SetValue("Enabled", 1);
-                    Assert.True(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollecionKey));
+                    Assert.True(new FeatureFilter().IsFeatureEnabled(RegistryConstants.MetricCollectionKey));
                 }
 
                 root.DeleteSubKeyTree(PolicyKey);

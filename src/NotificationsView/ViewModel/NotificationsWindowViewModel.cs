@@ -59,7 +59,7 @@ namespace NotificationsView.ViewModel
         private RelayCommand _confirmDeleteMessageCommand;
         private RelayCommand _cancelDeleteMessageCommand;
         private RelayCommand _viewPrivacyPolicyCommand;
-        private bool _hasProcessedMessagesithInternet;
+        private bool _hasProcessedMessagesWithInternet;
 
         private readonly SemaphoreSlim _respondToNetworkStatusChangeSemaphore = new SemaphoreSlim(1);
         private readonly SemaphoreSlim _processMessagesSemaphore = new SemaphoreSlim(1);
@@ -687,10 +687,10 @@ namespace NotificationsView.ViewModel
 
                     if (IsInternetAvailable == false)
                     {
-                        _hasProcessedMessagesithInternet = false;
+                        _hasProcessedMessagesWithInternet = false;
                         return;
                     }
-                    _hasProcessedMessagesithInternet = true;
+                    _hasProcessedMessagesWithInternet = true;
 
                     // retrieve data necessary to determine if a message is applicable and the applicable action
                     AppAndTagCollection appsAndTags = await _appsAndTagsAgent.GetAppsAndTagsAsync();
@@ -880,7 +880,7 @@ namespace NotificationsView.ViewModel
 
                     IsInternetAvailable = availability == NetworkAvailabilityMonitor.NetworkAvailability.Available;
 
-                    if (!_hasProcessedMessagesithInternet && availability == NetworkAvailabilityMonitor.NetworkAvailability.Available)
+                    if (!_hasProcessedMessagesWithInternet && availability == NetworkAvailabilityMonitor.NetworkAvailability.Available)
                     {
                         await ProcessMessagesAsync();
                     }

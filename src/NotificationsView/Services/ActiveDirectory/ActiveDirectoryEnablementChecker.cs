@@ -26,12 +26,12 @@ namespace NotificationsView.Services.ActiveDirectory
             ActiveDirectoryResults results = new ActiveDirectoryResults();
             try
             {
-                var localMacineSetting = this.GetSettingForLocalMachine();
-                if (!string.IsNullOrWhiteSpace(System.Convert.ToString(localMacineSetting)))
+                var localMachineSetting = this.GetSettingForLocalMachine();
+                if (!string.IsNullOrWhiteSpace(System.Convert.ToString(localMachineSetting)))
                 {
                     results.Type = ActiveDirectoryResults.SettingType.Policy;
-                    if (System.Convert.ToString(localMacineSetting).Trim().Equals("0", System.StringComparison.OrdinalIgnoreCase) ||
-                        System.Convert.ToString(localMacineSetting).Trim().Equals(bool.FalseString, System.StringComparison.OrdinalIgnoreCase))
+                    if (System.Convert.ToString(localMachineSetting).Trim().Equals("0", System.StringComparison.OrdinalIgnoreCase) ||
+                        System.Convert.ToString(localMachineSetting).Trim().Equals(bool.FalseString, System.StringComparison.OrdinalIgnoreCase))
                     {
                         results.Value = ActiveDirectoryResults.SettingValue.Disabled;
                     }

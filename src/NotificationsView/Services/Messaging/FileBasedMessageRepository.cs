@@ -26,12 +26,12 @@ namespace NotificationsView.Services.Messaging
             return UpdateMessageAsync(newMessage);
         }
 
-        public async Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMssages)
+        public async Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMessages)
         {
             bool result = true;
-            if (newMssages != null && newMssages.Count > 0)
+            if (newMessages != null && newMessages.Count > 0)
             {
-                foreach (var message in newMssages)
+                foreach (var message in newMessages)
                 {
                     if (message != null)
                     {

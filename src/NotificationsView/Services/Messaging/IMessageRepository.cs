@@ -20,9 +20,9 @@ namespace NotificationsView.Services.Messaging
         /// <summary>
         /// Adds the multiple messages in a single transaction.
         /// </summary>
-        /// <param name="newMssages">The new mssages.</param>
+        /// <param name="newMessages">The new messages.</param>
         /// <returns>returns true if successfully inserted else false.</returns>
-        Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMssages);
+        Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMessages);
 
         /// <summary>
         /// Gets the message.

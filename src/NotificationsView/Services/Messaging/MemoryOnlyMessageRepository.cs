@@ -13,7 +13,7 @@ namespace NotificationsView.Services.Messaging
     public class MemoryOnlyMessageRepository : IMessageRepository
     {
         private static IMessageRepository _instance;
-        private List<ExtendedEvritraMessage> _allmessages;
+        private List<ExtendedEvritraMessage> _allMessages;
 
         /// <summary>
         /// Private constructor, use GetInstance()
@@ -35,7 +35,7 @@ namespace NotificationsView.Services.Messaging
             throw new NotImplementedException();
         }
 
-        public Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMssages)
+        public Task<bool> AddMultipleMessageAsync(IList<ExtendedEvritraMessage> newMessages)
         {
             throw new NotImplementedException();
         }
@@ -94,14 +94,14 @@ namespace NotificationsView.Services.Messaging
 
         async Task<IList<ExtendedEvritraMessage>> GetAllMessagesAsync()
         {
-            if (_allmessages == null)
+            if (_allMessages == null)
             {
                 await _getAllMessageSemaphore.WaitAsync();
                 try
                 {
-                    if (_allmessages == null)
+                    if (_allMessages == null)
                     {
-                        _allmessages = new List<ExtendedEvritraMessage>
+                        _allMessages = new List<ExtendedEvritraMessage>
                         {
                             new ExtendedEvritraMessage("One. Lorem ipsum dolor sit amet, consectetur adipiscing elit. Donec sollicitudin, dui id imperdiet congue.", new Guid("42e73c6d-abac-42c1-8e07-c5209dcfdf2c")),
                             new ExtendedEvritraMessage("Two. Ut blandit adipiscing sollicitudin. Suspendisse vitae eros ac erat vulputate auctor. ", new Guid("4b95a261-c3fe-4a87-8d0c-f928188db5ec")),
@@ -123,7 +123,7 @@ namespace NotificationsView.Services.Messaging
                     _getAllMessageSemaphore.Release();
                 }
             }
-            return _allmessages;
+            return _allMessages;
         }
 
         #endregion

@@ -8,9 +8,9 @@ namespace NotificationsView.Converters
     /// <summary>
     /// Inverts a Binding bool value
     /// </summary>
-    public class NegattedBooleanConverter : IValueConverter
+    public class NegatedBooleanConverter : IValueConverter
     {
-        public NegattedBooleanConverter()
+        public NegatedBooleanConverter()
         { }
 
         /// <summary>

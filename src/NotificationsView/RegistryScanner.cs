@@ -57,15 +57,15 @@ namespace NotificationsView
         {
             if (EvritraMessengerKey != null)
             {
-                using (RegistryKey MetricCollectionKeyValueName = EvritraMessengerKey.OpenSubKey(RegistryConstants.MetricCollectionKey))
+                using (RegistryKey metricCollectionKey = EvritraMessengerKey.OpenSubKey(RegistryConstants.MetricCollectionKey))
                 {
                     try
                     {
-                        if (MetricCollectionKeyValueName != null)
+                        if (metricCollectionKey != null)
                         {
-                            foreach (string valueName in MetricCollectionKeyValueName.GetValueNames())
+                            foreach (string valueName in metricCollectionKey.GetValueNames())
                             {
-                                _isMetricCollectionEnabled = Convert.ToBoolean(MetricCollectionKeyValueName.GetValue(valueName));
+                                _isMetricCollectionEnabled = Convert.ToBoolean(metricCollectionKey.GetValue(valueName));
                             }
                         }
                         else

@@ -21,14 +21,14 @@ namespace NotificationsView.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            SolidColorBrush colorToConvert = null;
+            SolidColorBrush convertedBrush = null;
             if (value != null && value is Color)
             {
-                var brushToConvert = (Color)value;
-                colorToConvert = new SolidColorBrush(brushToConvert);
+                var colorToConvert = (Color)value;
+                convertedBrush = new SolidColorBrush(colorToConvert);
             }
 
-            return colorToConvert;
+            return convertedBrush;
         }
     }
 }

@@ -36,10 +36,10 @@ namespace NotificationsView.Converters
                 var dateValue = (value as DateTime?);
                 if (dateValue != null && dateValue.Value != DateTime.MinValue)
                 {
-                    var timeSpan = DateTime.Now.Subtract(dateValue.Value).TotalDays;
-                    var result_Int = (int)Math.Round(timeSpan);
+                    var totalDays = DateTime.Now.Subtract(dateValue.Value).TotalDays;
+                    var elapsedDays = (int)Math.Round(totalDays);
 
-                    if (result_Int > proximityThreshold)
+                    if (elapsedDays > proximityThreshold)
                     {
                         result = Visibility.Collapsed;
                     }

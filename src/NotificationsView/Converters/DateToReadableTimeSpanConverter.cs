@@ -34,24 +34,24 @@ namespace NotificationsView.Converters
                 var dateValue = (value as DateTime?);
                 if (dateValue != null && dateValue.Value != DateTime.MinValue)
                 {
-                    var timeSpan = DateTime.Now.Subtract(dateValue.Value).TotalDays;
-                    var result_Int = (int)Math.Round(timeSpan);
+                    var totalDays = DateTime.Now.Subtract(dateValue.Value).TotalDays;
+                    var elapsedDays = (int)Math.Round(totalDays);
 
-                    if (result_Int < 1)
+                    if (elapsedDays < 1)
                     {
                         result = NotificationsView_Resources.DateFormat_Today;
                     }
-                    else if (result_Int == 1)
+                    else if (elapsedDays == 1)
                     {
                         result = NotificationsView_Resources.DateFormat_OneDayAgo;
                     }
-                    else if (result_Int < Constants.DaysInAWeek)
+                    else if (elapsedDays < Constants.DaysInAWeek)
                     {
-                        result = string.Format(NotificationsView_Resources.DateFormat_MultipleDaysAgo, result_Int);
+                        result = string.Format(NotificationsView_Resources.DateFormat_MultipleDaysAgo, elapsedDays);
                     }
-                    else if (result_Int >= Constants.DaysInAWeek && result_Int <= Constants.DaysInAMonth)
+                    else if (elapsedDays >= Constants.DaysInAWeek && elapsedDays <= Constants.DaysInAMonth)
                     {
-                        var resultAsWeeks = result_Int / Constants.DaysInAWeek;
+                        var resultAsWeeks = elapsedDays / Constants.DaysInAWeek;
                         if (resultAsWeeks < 2)
                         {
                             result = string.Format(NotificationsView_Resources.DateFormat_OneWeekAgo, resultAsWeeks);
@@ -61,9 +61,9 @@ namespace NotificationsView.Converters
                             result = string.Format(NotificationsView_Resources.DateFormat_MultipleWeeksAgo, resultAsWeeks);
                         }
                     }
-                    else if (result_Int > Constants.DaysInAMonth)
+                    else if (elapsedDays > Constants.DaysInAMonth)
                     {
-                        var resultAsMonths = result_Int / Constants.DaysInAMonth;
+                        var resultAsMonths = elapsedDays / Constants.DaysInAMonth;
                         if (resultAsMonths < 2)
                         {
                             result = string.Format(NotificationsView_Resources.DateFormat_OneMonthAgo, resultAsMonths);

@@ -57,7 +57,7 @@ namespace NotificationsView.ViewModel
         private RelayCommand _removeSelectedCommand;
         private RelayCommand _introductionAcceptCommand;
         private RelayCommand _confirmDeleteMessageCommand;
-        private RelayCommand _cancelDeleteMessageCommand;
+        private RelayCommand _cancelDeleteConfirmationCommand;
         private RelayCommand _viewPrivacyPolicyCommand;
         private bool _hasProcessedMessagesWithInternet;
 
@@ -461,18 +461,18 @@ namespace NotificationsView.ViewModel
                     (_removeSelectedCommand =
                         new RelayCommand(() =>
                         {
-                            var removedAlready = new List<EvritraMessageViewModel>(MessageCollection.Where(vm => vm.IsSelected));
+                            var selectedMessages = new List<EvritraMessageViewModel>(MessageCollection.Where(vm => vm.IsSelected));
 
                             var isConfirmationRequired = IsConfirmationRequiredForDelete;
                             if (isConfirmationRequired)
                             {
-                                RemoveMessagesAsync(removedAlready, true);
+                                RemoveMessagesAsync(selectedMessages, true);
                             }
                             else
                             {
-                                if (removedAlready != null && removedAlready.Any())
+                                if (selectedMessages != null && selectedMessages.Any())
                                 {
-                                    MessagesToRemove = removedAlready;
+                                    MessagesToRemove = selectedMessages;
                                     IsDeleteConfirmationPopupOpen = true;
                                 }
                             }
@@ -534,9 +534,9 @@ namespace NotificationsView.ViewModel
         {
             get
             {
-                return _cancelDeleteMessageCommand
+                return _cancelDeleteConfirmationCommand
                        ??
-                       (_cancelDeleteMessageCommand =
+                       (_cancelDeleteConfirmationCommand =
                            new RelayCommand(() =>
                                                 {
                                                     try
@@ -766,14 +766,14 @@ namespace NotificationsView.ViewModel
             if (message == null || machineInformation == null || message.MessageContent == null || message.MessageContent.Tile == null)
             { throw new ArgumentNullException("Cannot initialize message vm with null data"); }
             string msgLocale = machineInformation.Locale ?? string.Empty;
-            string ignore = null;
+            string text = null;
 
             Uri imageUri = null;
             string tileContent = message.MessageContent.Tile.InnerConetnt;
             var bindingValues = MessageDataExtractor.ExtractApplicableBindingValues(tileContent, msgLocale);
             if (bindingValues != null)
             {
-                ignore = bindingValues.Item2.FirstOrDefault();
+                text = bindingValues.Item2.FirstOrDefault();
                 imageUri = bindingValues.Item1.FirstOrDefault();
             }
 
@@ -781,7 +781,7 @@ namespace NotificationsView.ViewModel
             Uri actionLocation = MessageDataExtractor.ExtractApplicableAction(message, machineInformation, appsAndTags);
 
             // prepare VM
-            var vm = new EvritraMessageViewModel(message, ignore, imageUri, actionLocation);
+            var vm = new EvritraMessageViewModel(message, text, imageUri, actionLocation);
 
             return vm;
         }

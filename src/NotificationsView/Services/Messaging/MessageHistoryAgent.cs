@@ -88,16 +88,16 @@ namespace NotificationsView.Services.Messaging
         {
             MessageHistory result = null;
 
-            object tc = 0;
-            object tt = 0;
-            object ta = 0;
-            object td = 0;
-            object tr = 0;
-            object dl = false;
-            object da = DateTime.MinValue;
-            object drm = DateTime.MinValue;
-            object dt = DateTime.MinValue;
-            object dcl = DateTime.MinValue;
+            object timesClicked = 0;
+            object timesToasted = 0;
+            object timesAdded = 0;
+            object timesDisplayed = 0;
+            object timesRemoved = 0;
+            object hasBeenDisplayed = false;
+            object dateAdded = DateTime.MinValue;
+            object dateLastRemoved = DateTime.MinValue;
+            object dateLastToasted = DateTime.MinValue;
+            object dateLastClicked = DateTime.MinValue;
 
             //get the container (settings for the current message) from the settings agent
             var container = _settingsAgent.GetContainerValues(GetPathToMessage(messageId));
@@ -109,35 +109,35 @@ namespace NotificationsView.Services.Messaging
             if (hasHistory)
             {
                 //if we have a container with history then get the settings
-                container.TryGetValue("TimesClicked", out tc);
-                container.TryGetValue("TimesToasted", out tt);
-                container.TryGetValue("TimesAdded", out ta);
-                container.TryGetValue("TimesDisplayed", out td);
-                container.TryGetValue("TimesRemoved", out tr);
-                container.TryGetValue("DateLastToasted", out dt);
-                container.TryGetValue("DateAdded", out da);
-                container.TryGetValue("DateLastRemoved", out drm);
-                container.TryGetValue("DateLastClicked", out dcl);
-                container.TryGetValue("HasBeenDisplayed", out dl);
+                container.TryGetValue("TimesClicked", out timesClicked);
+                container.TryGetValue("TimesToasted", out timesToasted);
+                container.TryGetValue("TimesAdded", out timesAdded);
+                container.TryGetValue("TimesDisplayed", out timesDisplayed);
+                container.TryGetValue("TimesRemoved", out timesRemoved);
+                container.TryGetValue("DateLastToasted", out dateLastToasted);
+                container.TryGetValue("DateAdded", out dateAdded);
+                container.TryGetValue("DateLastRemoved", out dateLastRemoved);
+                container.TryGetValue("DateLastClicked", out dateLastClicked);
+                container.TryGetValue("HasBeenDisplayed", out hasBeenDisplayed);
 
                 //create an instance of the settings and set the container value for them
                 result = new MessageHistory()
                 {
                     //actual settings for display and counters and stuff
-                    TimesClicked = Convert.ToInt32(tc ?? 0),
-                    TimesToasted = Convert.ToInt32(tt ?? 0),
-                    TimesAdded = Convert.ToInt32(ta ?? 0),
-                    TimesDisplayed = Convert.ToInt32(td ?? 0),
-                    TimesRemoved = Convert.ToInt32(tr ?? 0),
+                    TimesClicked = Convert.ToInt32(timesClicked ?? 0),
+                    TimesToasted = Convert.ToInt32(timesToasted ?? 0),
+                    TimesAdded = Convert.ToInt32(timesAdded ?? 0),
+                    TimesDisplayed = Convert.ToInt32(timesDisplayed ?? 0),
+                    TimesRemoved = Convert.ToInt32(timesRemoved ?? 0),
 
                     //settings for time, and stuff
-                    DateLastToasted = Convert.ToDateTime(dt ?? DateTime.MinValue),
-                    DateLastClicked = Convert.ToDateTime(dcl ?? DateTime.MinValue),
-                    DateAdded = Convert.ToDateTime(da ?? DateTime.MinValue),
-                    DateRemoved = Convert.ToDateTime(drm ?? DateTime.MinValue),
+                    DateLastToasted = Convert.ToDateTime(dateLastToasted ?? DateTime.MinValue),
+                    DateLastClicked = Convert.ToDateTime(dateLastClicked ?? DateTime.MinValue),
+                    DateAdded = Convert.ToDateTime(dateAdded ?? DateTime.MinValue),
+                    DateRemoved = Convert.ToDateTime(dateLastRemoved ?? DateTime.MinValue),
 
                     //settings for logic n stuff
-                    HasBeenDisplayed = Convert.ToBoolean(dl ?? false)
+                    HasBeenDisplayed = Convert.ToBoolean(hasBeenDisplayed ?? false)
                 };
             }
             return Task.FromResult(result);

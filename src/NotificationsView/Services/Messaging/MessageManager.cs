@@ -18,19 +18,19 @@ namespace NotificationsView.Services.Messaging
         private readonly IMessageHistoryAgent _messageHistoryAgent;
 
         private readonly IMessageRepository _messageRepository;
-        private readonly ISystemInformationAgent _systemInformationManager;
+        private readonly ISystemInformationAgent _systemInformationAgent;
         private readonly IAppTagListAgent _appTagAgent;
         private readonly ISettingsAgent settingsAgent;
         private IUserMetricsAgent _userMetricsLogger;
         #region ctors
 
-        public MessageManager(IUserMetricsAgent userMetricsManager)
+        public MessageManager(IUserMetricsAgent userMetricsAgent)
         {
-            _userMetricsLogger             = userMetricsManager;
+            _userMetricsLogger             = userMetricsAgent;
             settingsAgent                  = new RegistrySettingsAgent();
             _messageHistoryAgent           = new MessageHistoryAgent(settingsAgent);
             _messageRepository             = FileBasedMessageRepository.GetInstance();
-            _systemInformationManager      = SystemInformationAgent.GetInstance();
+            _systemInformationAgent      = SystemInformationAgent.GetInstance();
             _appTagAgent                   = AppTagListAgent.GetInstance();
         }
 
@@ -69,13 +69,13 @@ namespace NotificationsView.Services.Messaging
             IList<ExtendedEvritraMessage> prioritized = null;
             try
             {
-                if (_messageRepository == null || _systemInformationManager == null || _appTagAgent == null)
+                if (_messageRepository == null || _systemInformationAgent == null || _appTagAgent == null)
                 {
                     throw new MissingMemberException("A dependency for MessageManager is null");
                 }
 
                 // Collect all available info
-                var deviceInfo = await _systemInformationManager.GetSystemInformationAsync();
+                var deviceInfo = await _systemInformationAgent.GetSystemInformationAsync();
                 var deviceInstalledAppTags = await _appTagAgent.GetAppsAndTagsAsync();
                 var messages = await _messageRepository.GetAllAsync();
 

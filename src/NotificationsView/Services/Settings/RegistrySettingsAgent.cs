@@ -36,14 +36,13 @@ namespace NotificationsView.Services.Settings
                 {
                     if (key != null)
                     {
-                        var values = key.GetValueNames();
-                        if (values != null)
+                        var valueNames = key.GetValueNames();
+                        if (valueNames != null)
                         {
                             results = new Dictionary<string, object>();
-                            foreach (var value in values)
+                            foreach (var valueName in valueNames)
                             {
-                                var v = key.GetValue(value);
-                                results.Add(value, v);                            
+                                results.Add(valueName, key.GetValue(valueName));
                             }
                         }
                     }

@@ -8,7 +8,6 @@ namespace NotificationsView
     {
         RegistryScanner registryScanner;
         private bool? _cachedPolicySetting;
-        private bool _mesengerpolicySetting;
         public ActiveDirectoryFeatureFilter()
         {
             registryScanner = new RegistryScanner();  
@@ -22,13 +21,11 @@ namespace NotificationsView
                    
                     if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.LocalMachine, Constants.RegistryConstants.PackageName))
                     {
-                        _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
-                        _cachedPolicySetting = _mesengerpolicySetting;
+                        _cachedPolicySetting = registryScanner.ReadSubKeys(key);
                     }
                     else if (registryScanner.CheckKeyAvailability(Microsoft.Win32.Registry.CurrentUser, Constants.RegistryConstants.PackageName))
                     {
-                        _mesengerpolicySetting = registryScanner.ReadSubKeys(key);
-                        _cachedPolicySetting = _mesengerpolicySetting;
+                        _cachedPolicySetting = registryScanner.ReadSubKeys(key);
                     }
                     else
                     {

@@ -907,8 +907,7 @@ namespace NotificationsView.ViewModel
                 {
                     var introMessageData = _settingsAgent.GetContainerValue(Constants.Settings.Locations.BaseLocation,
                                                                             Constants.Settings.Names.OptOutOfIntroMessage);
-                    var isOptedOutOfIntroMessage = Convert.ToBoolean(introMessageData);
-                    _userPreferenceForOptOutOfIntroMessage = isOptedOutOfIntroMessage;
+                    _userPreferenceForOptOutOfIntroMessage = Convert.ToBoolean(introMessageData);
                 }
 
                 return ((bool)_userPreferenceForOptOutOfIntroMessage);
@@ -936,8 +935,7 @@ namespace NotificationsView.ViewModel
                 {
                     var data = _settingsAgent.GetContainerValue(Constants.Settings.Locations.BaseLocation,
                                                                 Constants.Settings.Names.OptOutOfDeleteConfirmation);
-                    var isOptedOutOfIntroMessage = Convert.ToBoolean(data);
-                    _userPreferenceForOptOutOfDeleteConfirmation = isOptedOutOfIntroMessage;
+                    _userPreferenceForOptOutOfDeleteConfirmation = Convert.ToBoolean(data);
                 }
 
                 return ((bool)_userPreferenceForOptOutOfDeleteConfirmation);
@@ -965,8 +963,7 @@ namespace NotificationsView.ViewModel
                 {
                     var data = _settingsAgent.GetContainerValue(Constants.Settings.Locations.BaseLocation,
                                                                 Constants.Settings.Names.OptOutOfAutoRun);
-                    var isOptedOutOfIntroMessage = Convert.ToBoolean(data);
-                    _userPreferenceForOptOutOfAutoRun = isOptedOutOfIntroMessage;
+                    _userPreferenceForOptOutOfAutoRun = Convert.ToBoolean(data);
                 }
 
                 return ((bool)_userPreferenceForOptOutOfAutoRun);
@@ -1028,8 +1025,7 @@ namespace NotificationsView.ViewModel
                 {
                     var data = _settingsAgent.GetContainerValue(Constants.Settings.Locations.BaseLocation,
                                                                 Constants.Settings.Names.OptOutOfMetricCollection);
-                    var isOptedOutOfIntroMessage = Convert.ToBoolean(data);
-                    _userPreferenceForMetricCollection = isOptedOutOfIntroMessage;
+                    _userPreferenceForMetricCollection = Convert.ToBoolean(data);
                 }
 
                 return ((bool)_userPreferenceForMetricCollection);
@@ -1057,9 +1053,7 @@ namespace NotificationsView.ViewModel
                 if (_numberOfAppLaunches == null && _settingsAgent != null)
                 {
                     var data = _settingsAgent.GetContainerValue(Constants.Settings.Locations.BaseLocation, Constants.Settings.Names.NumberOfLaunches);
-                    var numberLaunches = Convert.ToInt32(data ?? 0);
-
-                    _numberOfAppLaunches = numberLaunches;
+                    _numberOfAppLaunches = Convert.ToInt32(data ?? 0);
                 }
 
                 return (_numberOfAppLaunches ?? 0);

@@ -24,9 +24,7 @@ namespace NotificationsView.Services.Messaging
 
             if (v is int?)
             {
-                object temp = (int?)v;
-
-                result = (T)temp;
+                result = (T)v;
             }
 
             return result;
@@ -37,9 +35,7 @@ namespace NotificationsView.Services.Messaging
 
             if (v != null && !string.IsNullOrWhiteSpace(v as string))
             {
-                object temp = v as string;
-
-                result = (T)temp;
+                result = (T)v;
             }
 
             return result;
@@ -50,9 +46,7 @@ namespace NotificationsView.Services.Messaging
 
             if (v != null)
             {
-                object temp = Convert.ToBoolean(v ?? false);
-
-                result = (T)temp;
+                result = (T)(object)Convert.ToBoolean(v);
             }
 
             return result;
@@ -63,9 +57,7 @@ namespace NotificationsView.Services.Messaging
 
             if (v != null && !string.IsNullOrWhiteSpace(v as string))
             {
-                object temp = Convert.ToDateTime(v);
-
-                result = (T)temp;
+                result = (T)(object)Convert.ToDateTime(v);
             }
 
             return result;
@@ -222,8 +214,7 @@ namespace NotificationsView.Services.Messaging
                 result = (oldVal as int?) ?? 0;
                 result += 1;
 
-                var temp = _settingsAgent.SetContainerValue(GetPathToMessage(messageId), settingName, result);
-                if (temp == false)
+                if (!_settingsAgent.SetContainerValue(GetPathToMessage(messageId), settingName, result))
                 {
                     result = 0;
                 }
@@ -239,9 +230,7 @@ namespace NotificationsView.Services.Messaging
         #region SetMethods
         public Task<bool> SetDateAsync(Guid messageId, string settingName, DateTime value)
         {
-            var temp = value.ToString(Constants.DateTimeFormat);
-
-            return this.SetValueAsync(messageId, settingName, temp);
+            return this.SetValueAsync(messageId, settingName, value.ToString(Constants.DateTimeFormat));
         }
         #endregion SetMethods
     }

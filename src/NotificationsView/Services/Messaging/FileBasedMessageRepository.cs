@@ -152,7 +152,7 @@ namespace NotificationsView.Services.Messaging
                 {
                     var messageFolder = GetAndCreateMessageFolder();
 
-                    var messageFiles = Directory.GetFiles(messageFolder, "*_msg.xml");
+                    var messageFiles = Directory.GetFiles(messageFolder, "*" + Constants.MessageFileEnd);
 
                     result = new List<ExtendedEvritraMessage>();
                     ExtendedEvritraMessage message;

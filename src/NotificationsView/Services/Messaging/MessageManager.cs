@@ -155,7 +155,7 @@ namespace NotificationsView.Services.Messaging
                 var dateValue = await _messageHistoryAgent.GetValueAsync(message.Id, "DateAdded");
                 if (dateValue != null)
                 {
-                    dateValueRaw = DateTime.ParseExact(dateValue as string, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+                    dateValueRaw = DateTime.ParseExact(dateValue as string, MessageHistoryAgent.Constants.DateTimeFormat, CultureInfo.InvariantCulture);
                     if (dateValueRaw != DateTime.MinValue)
                     {                        
                         message.FormattedDateAdded = dateValueRaw;

@@ -14,14 +14,14 @@ namespace NotificationsView
         /// <summary>
         /// Constructs and returns a new instance of the MetricEvent class with an eventId and eventVariables relating to the current Application State.
         /// </summary>
-        /// <param name="appState">The current state the app is in, Constants.MetricParameters.AppStatus.Variable.Opened or Constants.MetricParameters.AppStatus.Variable.Closed</param>
+        /// <param name="appStatus">The current state the app is in, Constants.Metrics.AppStatus.Variable.Opened or Constants.Metrics.AppStatus.Variable.Closed</param>
         /// <returns></returns>
         public static MetricEvent CreateAppStatusEvent(string appStatus)
         {
             var result = MetricEvent.GetEmpty();
             if (string.IsNullOrWhiteSpace(appStatus))
             {
-                Logger.Log(Logger.LogSeverity.Error, "MetricEvent CreateAppOpenedEvent argument null");
+                Logger.Log(Logger.LogSeverity.Error, "MetricEvent CreateAppStatusEvent argument null");
             }
             else
             {
@@ -37,8 +37,7 @@ namespace NotificationsView
         /// <summary>
         /// Constructs and returns a new instance of the MetricEvent class with an eventId and eventVariables relating to the Metrics Enablement.
         /// </summary>
-        /// <param name="appState">The current state of Metrics Analytics, Constants.MetricParameters.MetricsEnablement.Variable.Enabled or Constants.MetricParameters.MetricsEnablement.Variable.Disabled</param>
-        /// <param name="message">The EvritraMessage instance to represent this metric</param>
+        /// <param name="status">The current state of Metrics Analytics, Constants.Metrics.MetricsEnablement.Variable.Enabled or Constants.Metrics.MetricsEnablement.Variable.Disabled</param>
         /// <returns></returns>
         public static MetricEvent CreateMetricsEnabledEvent(string status) 
         {

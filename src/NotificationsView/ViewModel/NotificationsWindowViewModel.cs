@@ -25,7 +25,7 @@ using Evritra.Modern.CoreTypes.Services;
 namespace NotificationsView.ViewModel
 {
     /// <summary>
-    /// The view model that is set as the <see cref="NotificationsWindow"/>'s data context
+    /// The view model that is set as the <see cref="View.Windows.NotificationsViewWindow"/>'s data context
     /// </summary>
     public class NotificationsWindowViewModel : ObservableObject
     {

@@ -701,6 +701,8 @@ namespace NotificationsView.ViewModel
                     {
                         var messageViewModels = new List<EvritraMessageViewModel>();
                         int displayedCount = 0;
+                        // the metrics choice reads the registry, so it is read once per load, not once per message
+                        bool isDisplayedEventLogged = _userMetricsLogger != null && IsMetricCollectionIsEnabled;
                         foreach (var convertedMessage in extendedEvritraMessages)
                         {
                             try
@@ -718,7 +720,7 @@ namespace NotificationsView.ViewModel
                                 messageViewModels.Add(viewModel);
 
                                 displayedCount++;
-                                if (_userMetricsLogger != null && IsMetricCollectionIsEnabled)
+                                if (isDisplayedEventLogged)
                                 { _userMetricsLogger.LogEvent(MetricEventFactory.CreateMessageActionEvent(Constants.Metrics.MessageAction.Status.Displayed, convertedMessage, displayedCount)); }
                             }
                             catch (Exception ex)
